@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AnimationFunctions : MonoBehaviour
+{
+
+    public void ActivateHandObject()
+    {
+        SetVisuals.GetInstance().ActivateProperHandImplement();
+    }
+}
