@@ -105,6 +105,7 @@ public class ServerListener : MonoBehaviour
         inputField.gameObject.SetActive(false);
         instructionsText.SetActive(false);
         inputField.interactable = true;
+        enteringPrompt = false;
         StartCoroutine(DownloadWebService());
     }
 
