@@ -51,7 +51,7 @@ public static class Program
                 Application.Quit();
                 break;
             case var _ when words.Length == 4 && words[0] == "hand":
-                float[] p = Array.ConvertAll(words[1..], w => float.Parse(w, CultureInfo.InvariantCulture));
+                float[] p = Array.ConvertAll(words[1..], w => float.TryParse(w, CultureInfo.InvariantCulture, out float f) ? f : 0f);
                 RealsenseCalibrator.Instance.handPosition = new Vector3(p[0], p[1], p[2]);
                 break;
             default:
