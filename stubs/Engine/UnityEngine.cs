@@ -202,7 +202,7 @@ public class WaitForSeconds(float seconds)
 
 public class MonoBehaviour : Component
 {
-    private readonly Dictionary<IEnumerator, (int frame, float time)> routines = new Dictionary<IEnumerator, (int, float)>();
+    private readonly Dictionary<IEnumerator, (int frame, float time)> routines = new();
 
     public void StartCoroutine(IEnumerator routine) => Step(routine);
     public void StopAllCoroutines() => routines.Clear();
