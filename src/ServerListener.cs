@@ -78,6 +78,10 @@ public class ServerListener : MonoBehaviour
                 inputField.gameObject.SetActive(false);
                 enteringPrompt = false;
                 confirmObject.SetActive(false);
+                if (deviceID != string.Empty)
+                {
+                    StartCoroutine(DownloadWebService());
+                }
             }
         }
     }
@@ -130,7 +134,7 @@ public class ServerListener : MonoBehaviour
 
             yield return w;
 
-            if (w.text != "{}")
+            if (w.text != "{}" && w.text != string.Empty)
             {
                 ExtractCommand(w.text);
             }

@@ -13,7 +13,6 @@ public static class Program
     public static void Main()
     {
         Scene.Build();
-        Console.WriteLine("Type ` home one two three four, hand X Y Z, hand off, ok, cancel, animate, quit, or text.");
         Task<string> line = Task.Run(Console.ReadLine);
         do
         {

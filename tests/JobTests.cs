@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -12,10 +13,11 @@ public class JobTests
     private const string Forecast = """{"list":[{"dt_txt":"2026-12-14 12:00:00","main":{"temp":20.4},"weather":[{"main":"Clear"}]},{"dt_txt":"2026-12-15 15:00:00","main":{"temp":-1.6},"weather":[{"main":"Rain"}]}]}""";
     private static readonly CommandServer server = new();
     private static readonly HttpClient phone = new();
+    private static WebApplication app = server.Start("http://127.0.0.1:0");
 
     static JobTests()
     {
-        string url = server.Start("http://127.0.0.1:0").Urls.First();
+        string url = app.Urls.First();
         Environment.SetEnvironmentVariable("HTTP_PROXY", url);
         phone.BaseAddress = new Uri(url);
     }
@@ -91,6 +93,8 @@ public class JobTests
         Assert.True(Shown("Instructions") && Shown("InputField"));
         Type("`");
         Assert.False(Shown("Instructions") || Shown("InputField"));
+        Send("34", Forecast);
+        AssertShowing("Clear", "20°C");
     }
 
     [Fact]
@@ -100,6 +104,9 @@ public class JobTests
         Assert.Equal("<size=2>Tuesday</size>\n2026-12-15 15:00:00", Entry(1).GetComponent<Text>().text);
         AssertShowing("Clear", "20°C");
         Assert.Equal("{}", phone.GetStringAsync("/getLatestCommand/commands/HoloWeather/").Result);
+        app.StopAsync().Wait();
+        Frames(15);
+        app = server.Start(app.Urls.First());
         Send("commands", "forecast");
         Assert.Equal(1f, ForecastAlpha);
         Assert.False(Shown("CurrentTime"));
