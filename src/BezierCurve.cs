@@ -11,8 +11,7 @@ public static class BezierCurve
         while (t <= 1.0f)
         {
             //Add vector3 to the result
-            Vector3 DeCasteljausResult = DeCasteljausAlgorithm(A, B, C, D, t);
-            allRopeSections.Add(DeCasteljausResult);
+            allRopeSections.Add(DeCasteljausAlgorithm(A, B, C, D, t));
             //Add interval to t
             t += AMOUNT;
         }
@@ -33,8 +32,6 @@ public static class BezierCurve
         Vector3 Q2 = oneMinusT * R + t * S;
 
         //Final Lerp
-        Vector3 result = oneMinusT * P + t * Q2;
-
-        return result;
+        return oneMinusT * P + t * Q2;
     }
 }
