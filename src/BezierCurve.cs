@@ -3,19 +3,19 @@ using UnityEngine;
 
 public static class BezierCurve
 {
-    public static void GetBezierCurve(Vector3 A, Vector3 B, Vector3 C, Vector3 D, List<Vector3> allRopeSections)
+    public static void GetBezierCurve(Vector3 A, Vector3 B, Vector3 C, Vector3 D, List<Vector3> curvePoints)
     {
         const float AMOUNT = 0.1f;
-        allRopeSections.Clear();
+        curvePoints.Clear();
         float t = 0f;
         while (t <= 1.0f)
         {
             //Add vector3 to the result
-            allRopeSections.Add(DeCasteljausAlgorithm(A, B, C, D, t));
+            curvePoints.Add(DeCasteljausAlgorithm(A, B, C, D, t));
             //Add interval to t
             t += AMOUNT;
         }
-        allRopeSections.Add(D);
+        curvePoints.Add(D);
     }
 
 
