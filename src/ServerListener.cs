@@ -147,7 +147,7 @@ public class ServerListener : MonoBehaviour
     {
         var N = JSON.Parse(json);
 
-        string firstCommand = (string)N["command"];
+        string firstCommand = N["command"];
         Debug.Log(firstCommand);
 
         if (firstCommand == "Local")
